@@ -1,0 +1,19 @@
+namespace X.CommLib.Ctrl.Updaters
+{
+    partial class WebDownloadClient
+    {
+        #region 组件设计器生成的代码
+
+        /// <summary> 
+        /// 设计器支持所需的方法 - 不要
+        /// 使用代码编辑器修改此方法的内容。
+        /// </summary>
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WebDownloadClient));
+            this.Headers = ((System.Net.WebHeaderCollection)(resources.GetObject("$this.Headers")));
+        }
+
+        #endregion
+    }
+}

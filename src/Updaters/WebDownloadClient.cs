@@ -1,0 +1,47 @@
+using System.Threading;
+
+namespace X.CommLib.Ctrl.Updaters
+{
+    using System;
+    using System.ComponentModel;
+    using System.Net;
+    using X.CommLib.Logs;
+
+    public partial class WebDownloadClient : WebClient
+    {
+        public bool Download(string address, string fileName)
+        {
+            if (this.IsBusy)
+            {
+                throw new NotSupportedException("当前正在进行下载，无法再次进行下载");
+            }
+
+            AsyncCompletedEventArgs completedArgs = null;
+            this.DownloadFileCompleted += (sender, args) => completedArgs = args;
+
+            this.DownloadFileAsync(new Uri(address), fileName);
+            while (this.IsBusy)
+            {
+                Thread.Sleep(TimeSpan.FromMilliseconds(300));
+            }
+
+            var now = DateTime.Now;
+            while (completedArgs == null && (DateTime.Now - now) < TimeSpan.FromSeconds(5))
+            {
+                Thread.Sleep(TimeSpan.FromMilliseconds(300));
+            }
+            if (completedArgs == null)
+            {
+                throw new ApplicationException("无法获取下载完成状态");
+            }
+
+            var exception = completedArgs.Error;
+            if (exception != null)
+            {
+                throw exception;
+            }
+            var success = !completedArgs.Cancelled;
+            return success;
+        }
+    }
+}
