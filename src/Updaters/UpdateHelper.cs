@@ -5,7 +5,6 @@ namespace X.CommLib.Ctrl.Updaters
     using System.Windows.Forms;
     using X.CommLib.Logs;
     using X.CommLib.Miscellaneous;
-    using X.CommLib.Threader;
     using X.CommLib.Ziper;
 
     public class UpdateHelper : NormalLogginger

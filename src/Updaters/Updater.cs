@@ -6,10 +6,6 @@ namespace X.CommLib.Ctrl.Updaters
     using X.CommLib.Logs;
     using X.CommLib.Miscellaneous;
     using X.CommLib.Ziper;
-    using X.CommLib.Miscellaneous.Extensions;
-    using X.CommLib.Extend;
-    using X.CommLib.Threader;
-    using X.CommLib.Appx;
 
     public class Updater : NormalLogginger, IUpdater
     {
