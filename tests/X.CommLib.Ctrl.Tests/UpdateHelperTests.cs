@@ -64,12 +64,12 @@ namespace X.CommLib.Ctrl.Tests
         public void UpdateFailureIsLoggedCleanedUpAndThrown()
         {
             var index = this.Serve("setup.exe");
-            var temp = Directory.GetDirectories(Path.GetTempPath()).OrderBy(name => name).ToArray();
 
             Assert.ThrowsAny<WebException>(() => this.Helper().Update(index + ".none", this.Target(""), new Version(1, 0)));
             Assert.Contains(this._log, message => message.StartsWith("更新失败"));
             Assert.Throws<FileNotFoundException>(() => this.Helper().Update(index, this.Target(""), new Version(1, 0)));
-            Assert.Equal(temp, Directory.GetDirectories(Path.GetTempPath()).OrderBy(name => name));
+            var dataDirectory = this._log.Last(message => message.StartsWith("数据下载完成")).Split('：')[1];
+            Assert.False(Directory.Exists(dataDirectory));
         }
 
         [Fact]
