@@ -11,6 +11,11 @@ namespace X.CommLib.Ctrl.Settings
         public Setting()
             : this(new ValuesCore())
         {
+        }
+
+        public Setting(ValuesCore innerValuesCore)
+        {
+            _innerValuesCore = innerValuesCore;
             base.OnPropertyValueChangedEvent += (sender, e) =>
             {
                 var tmp = this.OnSettingChangedEvent;
@@ -20,11 +25,6 @@ namespace X.CommLib.Ctrl.Settings
                 }
                 tmp.Invoke(this, new SettingChangedEventArge(e.PropertyName));
             };
-        }
-
-        public Setting(ValuesCore innerValuesCore)
-        {
-            _innerValuesCore = innerValuesCore;
         }
 
         public void Apply()

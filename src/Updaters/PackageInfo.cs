@@ -24,6 +24,7 @@ namespace X.CommLib.Ctrl.Updaters
         {
             this.PubDate = DateTime.Now;
             ForceUpdate = true;
+            this.Description = new Description(Description.DescType.Text, string.Empty);
         }
 
         public string Name { get; set; }

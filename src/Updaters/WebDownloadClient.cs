@@ -17,9 +17,20 @@ namespace X.CommLib.Ctrl.Updaters
             }
 
             AsyncCompletedEventArgs completedArgs = null;
-            this.DownloadFileCompleted += (sender, args) => completedArgs = args;
+            AsyncCompletedEventHandler completed = (sender, args) => completedArgs = args;
+            this.DownloadFileCompleted += completed;
 
-            this.DownloadFileAsync(new Uri(address), fileName);
+            // 完成事件不投递到调用线程的同步上下文，否则该线程在下方等待时事件无法执行
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                this.DownloadFileAsync(new Uri(address), fileName);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
             while (this.IsBusy)
             {
                 Thread.Sleep(TimeSpan.FromMilliseconds(300));
@@ -30,6 +41,7 @@ namespace X.CommLib.Ctrl.Updaters
             {
                 Thread.Sleep(TimeSpan.FromMilliseconds(300));
             }
+            this.DownloadFileCompleted -= completed;
             if (completedArgs == null)
             {
                 throw new ApplicationException("无法获取下载完成状态");

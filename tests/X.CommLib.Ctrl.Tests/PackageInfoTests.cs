@@ -38,8 +38,16 @@ namespace X.CommLib.Ctrl.Tests
         }
 
         [Fact]
-        public void MissingElementsLoadAsDefaults()
+        public void UnsetValuesSaveAndMissingElementsLoadAsDefaults()
         {
+            var file = Path.GetTempFileName();
+            new PackageInfo("demo", null).SaveConfig(file);
+            var unset = new PackageInfo();
+            unset.LoadConfig(file);
+            File.Delete(file);
+            Assert.Equal("demo", unset.Name);
+            Assert.True(unset.Description.IsEmpty);
+
             var sparse = new PackageInfo();
             sparse.Load("<UpdateGroupVersion><Name>demo</Name><Version /></UpdateGroupVersion>");
             Assert.Equal("demo", sparse.Name);

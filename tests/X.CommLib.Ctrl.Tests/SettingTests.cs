@@ -10,10 +10,13 @@ namespace X.CommLib.Ctrl.Tests
         [Fact]
         public void SettingStagesChangesUntilApplyOrReset()
         {
+            var changed = new List<string>();
             var inner = new ValuesCore();
             var setting = new Setting(inner);
+            setting.OnSettingChangedEvent += (sender, e) => changed.Add(e.SettingName);
             setting.SetValue("A", 1);
             setting.SetValue("B", "b");
+            Assert.Equal(new[] { "A", "B" }, changed);
             Assert.True(setting.HasModified);
             setting.Apply();
             Assert.False(setting.HasModified);
@@ -24,7 +27,7 @@ namespace X.CommLib.Ctrl.Tests
             Assert.False(setting.HasModified);
             Assert.Equal(1, inner.GetValue("A", 0));
 
-            var changed = new List<string>();
+            changed.Clear();
             var notified = new Setting();
             notified.OnSettingChangedEvent += (sender, e) => changed.Add(e.SettingName);
             notified.SetValue("A", 1);

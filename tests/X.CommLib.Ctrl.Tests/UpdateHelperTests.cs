@@ -9,6 +9,8 @@ namespace X.CommLib.Ctrl.Tests
     using System.Reflection;
     using System.Security.Cryptography;
     using System.Text;
+    using System.Threading;
+    using System.Windows.Forms;
     using X.CommLib.Ctrl.Updaters;
     using X.CommLib.Ziper;
     using Xunit;
@@ -81,6 +83,15 @@ namespace X.CommLib.Ctrl.Tests
             {
                 Assert.ThrowsAny<Exception>(() => client.Download(index + ".none", file));
                 Assert.True(client.Download(index, file));
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                try
+                {
+                    Assert.True(client.Download(index, file));
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(null);
+                }
             }
             Assert.Equal(File.ReadAllText(new Uri(index).LocalPath), File.ReadAllText(file));
         }
