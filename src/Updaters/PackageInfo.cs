@@ -45,13 +45,13 @@ namespace X.CommLib.Ctrl.Updaters
 
         public void SaveConfig(string filePath)
         {
-            using (var stream = XmlWriter.Create(filePath))
+            using (var writer = XmlWriter.Create(filePath))
             {
-                stream.WriteStartDocument();
-                stream.WriteStartElement("UpdateGroupVersion");
-                this.WriteConfig(stream);
-                stream.WriteEndElement();
-                stream.WriteEndDocument();
+                writer.WriteStartDocument();
+                writer.WriteStartElement("UpdateGroupVersion");
+                this.WriteConfig(writer);
+                writer.WriteEndElement();
+                writer.WriteEndDocument();
             }
         }
 
