@@ -57,8 +57,7 @@ namespace X.CommLib.Ctrl.Updaters
 
         public override string ToString()
         {
-            var detailOutput = new ObjectDetailOutput(this);
-            return detailOutput.ToString();
+            return new ObjectDetailOutput(this).ToString();
         }
         public void LoadConfig(Uri url)
         {
@@ -120,8 +119,7 @@ namespace X.CommLib.Ctrl.Updaters
             var reader = new XmlValueReader(navigator, null);
             var content = reader.ReadNodeString("Description", "");
             var type = reader.ReadAttributeValue<Description.DescType>("Description", "DescType", Description.DescType.Text);
-            var desc = new Description(type, content);
-            return desc;
+            return new Description(type, content);
         }
 
         protected virtual void WriteConfig(XmlWriter writer)

@@ -26,9 +26,7 @@ namespace X.CommLib.Ctrl.Updaters
         }
         public Version GetCurrentVersion()
         {
-            var curApp = this.GetCurrentAppPath();
-            var version = GetFileVersion(curApp);
-            return version;
+            return GetFileVersion(this.GetCurrentAppPath());
         }
 
         /// <summary>
@@ -40,8 +38,7 @@ namespace X.CommLib.Ctrl.Updaters
             {
                 IsBusy = true;
                 IUpdater updater = new Updater();
-                var result = Update(updater, indexUrl, target, localVersion);
-                return result;
+                return Update(updater, indexUrl, target, localVersion);
             }
             finally
             {
@@ -58,8 +55,7 @@ namespace X.CommLib.Ctrl.Updaters
             {
                 IsBusy = true;
                 IUpdater updater = new UpdateForm();
-                var result = Update(updater, indexUrl, target, localVersion);
-                return result;
+                return Update(updater, indexUrl, target, localVersion);
             }
             finally
             {

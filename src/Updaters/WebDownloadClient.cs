@@ -52,8 +52,7 @@ namespace X.CommLib.Ctrl.Updaters
             {
                 throw exception;
             }
-            var success = !completedArgs.Cancelled;
-            return success;
+            return !completedArgs.Cancelled;
         }
     }
 }
