@@ -93,7 +93,7 @@ namespace X.CommLib.Ctrl.Updaters
 
         public void LoadConfig(string filePath)
         {
-            using (var stream = System.IO.File.OpenRead(filePath))
+            using (var stream = File.OpenRead(filePath))
             {
                 this.Load(stream);
             }

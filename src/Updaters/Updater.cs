@@ -57,7 +57,7 @@ namespace X.CommLib.Ctrl.Updaters
             var path = string.IsNullOrEmpty(dataDir) ? appName : Path.Combine(dataDir, appName);
             if (!File.Exists(path))
             {
-                throw new System.IO.FileNotFoundException("升级程序不存在", path);
+                throw new FileNotFoundException("升级程序不存在", path);
             }
             return path;
         }
