@@ -113,7 +113,7 @@ namespace X.CommLib.Ctrl.Updaters
             return filePath;
         }
 
-        private void SendBeginLoginMessage()
+        private void SendBeginLoggingMessage()
         {
             var msg = string.Join(" # ",
                 "准备开始升级",
@@ -124,7 +124,7 @@ namespace X.CommLib.Ctrl.Updaters
             this.PostLoggingMessage(msg);
         }
 
-        private bool TryCleanDirctory(string directory)
+        private bool TryCleanDirectory(string directory)
         {
             try
             {
@@ -159,7 +159,7 @@ namespace X.CommLib.Ctrl.Updaters
 
             try
             {
-                this.SendBeginLoginMessage();
+                this.SendBeginLoggingMessage();
 
                 var remotePackage = this.LoadRemotePackage(indexPath);
 
@@ -192,7 +192,7 @@ namespace X.CommLib.Ctrl.Updaters
             catch (Exception ex)
             {
                 this.PostLoggingMessage(string.Format("更新失败，{0}", ex.Message), ex);
-                TryCleanDirctory(dataDir);
+                TryCleanDirectory(dataDir);
                 throw;
             }
 
